@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
-using System.Threading;
 using Xunit;
 
 namespace IXVEVO.Vision.Util.Network {
@@ -10,18 +9,18 @@ namespace IXVEVO.Vision.Util.Network {
     public class NetworkEngineTests : IDisposable
     {
         private readonly INetwork network = new NetworkEngine();
-        private readonly string served = Directory.CreateTempSubdirectory().FullName;
         private readonly string previous = Directory.GetCurrentDirectory();
+        private readonly string local = Directory.CreateTempSubdirectory().FullName;
+        private readonly string served = Directory.CreateTempSubdirectory().FullName;
         private Process server;
 
         public NetworkEngineTests() {
-            Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+            Directory.SetCurrentDirectory(local);
         }
 
         public void Dispose() {
             server?.Kill();
             server?.WaitForExit();
-            string local = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(previous);
             Directory.Delete(local, true);
             Directory.Delete(served, true);
@@ -34,8 +33,7 @@ namespace IXVEVO.Vision.Util.Network {
                 try {
                     new TcpClient("127.0.0.1", 2222).Dispose();
                     return;
-                } catch (SocketException) when (i < 100) {
-                    Thread.Sleep(100);
+                } catch (SocketException) when (i < 100 && !server.WaitForExit(100)) {
                 }
             }
         }
@@ -50,11 +48,12 @@ namespace IXVEVO.Vision.Util.Network {
 
         [Fact]
         public void DownloadLatestPackageFetchesPackageAndVersionFile() {
-            File.WriteAllBytes(Path.Combine(served, "dddwupkg.zip"), new byte[] { 80, 75, 5, 6, 0, 255 });
+            byte[] package = { 80, 75, 5, 6, 0, 255 };
+            File.WriteAllBytes(Path.Combine(served, "dddwupkg.zip"), package);
             File.WriteAllText(Path.Combine(served, "verfile"), "2.3.4.5.6.7\n");
             Serve();
             Assert.True(network.DownloadLatestPackage("127.0.0.1", ""));
-            Assert.Equal(new byte[] { 80, 75, 5, 6, 0, 255 }, File.ReadAllBytes("dddwupkg.zip"));
+            Assert.Equal(package, File.ReadAllBytes("dddwupkg.zip"));
             Assert.Equal("2.3.4.5.6.7\n", File.ReadAllText("verfile"));
         }
 
@@ -71,7 +70,7 @@ namespace IXVEVO.Vision.Util.Network {
         }
 
         [Fact]
-        public void GetversionGivesZerosForShortOrEmptyLineAndForPartsThatAreNoNumber() {
+        public void GetversionGivesZerosForShortOrEmptyLineAndNoNumberParts() {
             Assert.Equal(new int[6], network.getversion("2.3.4"));
             Assert.Equal(new int[6], network.getversion(""));
             Assert.Equal(new[] { 2, 0, 4, 5, 6, 7 }, network.getversion("2.x.4.5.6.7"));
