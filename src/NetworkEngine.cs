@@ -33,6 +33,7 @@ namespace IXVEVO.Vision.Util.Network {
                     }
                 }
             } catch (Exception) {
+                File.Delete(verfile);
             }
             if (!System.IO.File.Exists(verfile)) {
                 return string.Empty;
