@@ -19,12 +19,11 @@ namespace IXVEVO.Vision.Util.Network {
         public string CheckForLatestVersion(string address, string appDataPath) {
 
             string verfile = "verfile";
-            string ipAddress = address;
             string username = "<sftp-username>";
             string password = "<sftp-password>";
 
             try {
-                using (var sftp = new SftpClient(ipAddress, 2222, username, password))
+                using (var sftp = new SftpClient(address, 2222, username, password))
                 {
                     sftp.Connect();
                     using (Stream fileStream = File.Create(verfile))
@@ -54,11 +53,10 @@ namespace IXVEVO.Vision.Util.Network {
             string verfile = "verfile";
             string pkgZip = "dddwupkg.zip";
 
-            string ipAddress = address;
             string username = "<sftp-username>";
             string password = "<sftp-password>";
             try {
-                using (var sftp = new SftpClient(ipAddress, 2222, username, password))
+                using (var sftp = new SftpClient(address, 2222, username, password))
                 {
                     sftp.Connect();
                     using (Stream fileStream = File.Create(pkgZip))
