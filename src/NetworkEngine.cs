@@ -85,9 +85,7 @@ namespace IXVEVO.Vision.Util.Network {
 
                 if (words.Count() == 6) {
                     for (int i = 0; i < 6; i++) {
-                        int v;
-                        int.TryParse(words[i], out v);
-                        versions[i] = v;
+                        int.TryParse(words[i], out versions[i]);
                     }
                 }
             }
